@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses ItemSprite behaviour unchanged.
+/// </summary>
+public class ArmorSprite : ItemSprite {
+
+}
