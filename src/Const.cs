@@ -180,6 +180,7 @@ public class Const : MonoBehaviour {
         Follow,
         Fight,
         Hold,
+        Absolute,
     }
 
     public enum CraftingItemType {
@@ -197,6 +198,7 @@ public class Const : MonoBehaviour {
 
     public enum Direction {
         Unknown,
+        None = Unknown,
         Left,
         Right,
         Down,
@@ -217,5 +219,11 @@ public class Const : MonoBehaviour {
         /// number of real languages, and new languages go before it.
         /// </summary>
         English, TraditionalChinese, SimpleChinese, Total
+    }
+
+    // developer-mode test keys (TheEndScene.detectKeyCode)
+    public static class KeyCode {
+        public const UnityEngine.KeyCode test0 = UnityEngine.KeyCode.Alpha0, test1 = UnityEngine.KeyCode.Alpha1,
+            test2 = UnityEngine.KeyCode.Alpha2, test3 = UnityEngine.KeyCode.Alpha3;
     }
 }

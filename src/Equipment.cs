@@ -364,7 +364,7 @@ public class Equipment : MyJsonObject {
 	/// Pass seconds to move the last generating time forward by that amount,
 	/// which makes the elapsed time shorter.<br>
     /// If -1 is passed, we will reset the whole time.
-    public void resetGenerateMaterialTime(int seconds)
+    public void resetGenerateMaterialTime(int seconds = -1)
     {
         // Moving the time forward by whole intervals keeps any leftover elapsed time for the next
         // material.

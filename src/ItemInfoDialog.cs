@@ -88,7 +88,7 @@ public class ItemInfoDialog : MyDialog {
 		return descStr;
 	}
 
-	virtual public bool show(MyScene aScene, Item it, Mode aMode) {
+	virtual public bool show(MyScene aScene, Item it, Mode aMode = Mode.Unknown) {
 		if (it == null) {
 			Utils.logWarning("!!!!!!! there is no item object!");
 			return false;

@@ -10,6 +10,7 @@ public class ItemMaterial : CollectableObject {
 
 	public enum Type {
 		Unknown = 0,
+		Any = Unknown,
 		
 		Wood_1 = 100,
 		Wood_2,

@@ -51,6 +51,7 @@ public class Monster : MyJsonObject
 
 		// Special
 		Demon  = 6000,
+		Succubus = 6001, Dracula = 6002,
 		Angel  = 7000,
 		Player = 8000,
 	}
@@ -62,6 +63,7 @@ public class Monster : MyJsonObject
 		CheckOut,
 		Leaving,
 		Finished,
+		Entering,
 	}
 
 	public enum WeaponFamiliar {

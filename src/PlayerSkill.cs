@@ -9,6 +9,7 @@ public class PlayerSkill
 	public enum Type {
 
 		Unknown = 0,
+		None = Unknown,
 
 		// well 101 ~ 199
 		Fame 				= 101,

@@ -19,7 +19,7 @@ public abstract class ResourceObject : MyObject
 	protected int _amount;
 
 	// It's a factory method
-	public static ResourceObject getInstance(string prefabName, AdventureScene aScene)
+	public static ResourceObject getInstance(string prefabName, AdventureScene aScene = null)
 	{
 		GameObject template = Resources.Load("Prefabs/" + prefabName, typeof(GameObject)) as GameObject;
 		// Returns null if the prefab is missing; the prefab must have a ResourceObject component.

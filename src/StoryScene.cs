@@ -313,7 +313,7 @@ public class StoryScene : MainScene {
 	}
 
 	private void playerSpeak(string key, Utils.MyCallback callback=null) {
-		player.speak(key, func: callback);
+		player.speak(key, callback: callback);
 	}
 
 	#endregion

@@ -529,7 +529,7 @@ public class Weapon : Item
         // attrs.
         if (bConsiderQuality)
         {
-            if (quality >= Quality.Excellent)
+            if (quality >= Quality.Magic)
             {
                 if (Utils.chance(50))
                 {
@@ -540,7 +540,7 @@ public class Weapon : Item
                     feedOffensiveAttr();
                 }
             }
-            if (quality >= Quality.Legendary)
+            if (quality >= Quality.Rare)
             {
                 if (Utils.chance(50))
                 {
