@@ -36,7 +36,8 @@ public static class Commands
 	// Runs one command line and returns what it prints.
 	public static string Run(string line)
 	{
-		string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		// Words are split on spaces; a word in double quotes may hold spaces ("GameScene/dlg/Item Block").
+		string[] w = System.Text.RegularExpressions.Regex.Matches(line, "\"([^\"]*)\"|\\S+").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
 		if (w.Length == 0) return "";
 		try
 		{
@@ -87,11 +88,13 @@ public static class Commands
 		return go;
 	}
 
-	// What a wired button does: selects the object, then calls the method on the first component that has it.
+	// What a wired button does: selects the object, then calls the method on the first component that has it,
+	// on the object or, for a block inside a dialog, on the nearest parent that has it.
 	static string Call(GameObject go, string method, string[] args)
 	{
 		StandIn.Select(go);
-		foreach (Component c in go.GetComponents<Component>())
+		for (Transform t = go.transform; t != null; t = t.parent)
+		foreach (Component c in t.gameObject.GetComponents<Component>())
 		{
 			foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy))
 			{

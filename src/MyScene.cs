@@ -46,6 +46,8 @@ public class MyScene : MonoBehaviour {
 
 	protected virtual void Awake() {
 		Singleton<GameManager>.Instance.setCurrentScene(this);
+		// The session data lives from the first scene on.
+		TempData.getInstance();
 		initDialogs();
 		// Masks and labels start hidden; each is shown only by its own call below.
 		setActive(alertMask, false);
@@ -59,10 +61,6 @@ public class MyScene : MonoBehaviour {
 		}
 		if(storyView != null) {
 			storyView.gameObject.SetActive(false);
-		}
-		// Scenes that show the player's level, money and gems turn the panel on in Start.
-		if(playerInfoPanel != null) {
-			playerInfoPanel.gameObject.SetActive(false);
 		}
 		if(tutorial != null) {
 			// The tutorial resumes from the saved state; its steps show it when they speak.

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// An object that reacts once when the player reaches it or taps it, while its trigger flag is set.
 /// A visit triggers once: the player must leave the radius (or the flag must be set again) before
-/// it can trigger again.
+/// it can trigger again. Bribe gold (bForEnemy) is reached by the humans instead.
 /// </summary>
 public class TriggerableObject : MyObject {
 	public const float TRIGGER_RADIUS = 0.5f;
@@ -23,10 +23,6 @@ public class TriggerableObject : MyObject {
 		}
 	}
 
-	public bool isTriggerable() {
-		return bTriggerFlag;
-	}
-
 	protected virtual void OnTrigger() {
 	}
 
@@ -37,13 +33,7 @@ public class TriggerableObject : MyObject {
 			return;
 		}
 
-		Player player = getPlayer();
-		if (player == null) {
-			return;
-		}
-
-		float dist = Utils.getDistance(player.getTriggerPos(), transform.position);
-		if (dist <= TRIGGER_RADIUS) {
+		if (isReached()) {
 			if (!bTriggered) {
 				bTriggered = true;
 				OnTrigger();
@@ -53,14 +43,34 @@ public class TriggerableObject : MyObject {
 		}
 	}
 
-	// a tap counts as reaching it
+	// a tap counts as reaching it (the player does not pick up a bribe)
 	protected override void didClick() {
 		base.didClick();
 
-		if (bTriggerFlag) {
+		if (bTriggerFlag && !bForEnemy) {
 			bTriggered = true;
 			OnTrigger();
 		}
+	}
+
+	// The player reaches it; a bribe is reached by any living human.
+	bool isReached() {
+		if (bForEnemy) {
+			if (adventureScene != null) {
+				foreach (MonsterSprite ms in adventureScene.getHumans()) {
+					if (ms != null && ms.isAlive() && isWithinRadius(ms)) {
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+		Player player = getPlayer();
+		return player != null && isWithinRadius(player);
+	}
+
+	bool isWithinRadius(MonsterSprite ms) {
+		return Utils.getDistance(ms.getTriggerPos(), transform.position) <= TRIGGER_RADIUS;
 	}
 
 	Player getPlayer() {

@@ -36,6 +36,14 @@ public abstract class GameTest : IDisposable
 
 	protected static GameData data => GameData.instance;
 
+	// From the menu into the shop, as a player past the opening story and the tutorials.
+	protected void EnterShop()
+	{
+		data.tutorialState = Tutorial.FINISH_STATE;
+		data.setStoryTriggered(StoryView.Index.Begin);
+		Run("call MainScene doPlay\nwait 2");
+	}
+
 	public void Dispose()
 	{
 		StandIn.Reset();

@@ -372,6 +372,8 @@ namespace UnityEngine
 			if (type == null) return null;
 			if (typeof(Transform).IsAssignableFrom(type)) return go.transform is RectTransform || type == typeof(Transform) ? go.transform : null;
 			Component c = go.CreateComponent(type);
+			// A blank label holds "0": scene labels that the game reads back as numbers (MapScene's stamina) parse.
+			if (c is UI.Text label) label.text = "0";
 			awakeQueue.Add(c);
 			fillDepth++;
 			try { FillFields(c, go.placeholderDepth); }
