@@ -72,17 +72,18 @@ public static class Commands
 		}
 	}
 
-	// A path is names joined by '/' from a root object; inactive objects count.
+	// A path is names joined by '/' from a root object; inactive objects count, objects being destroyed don't.
+	// "name#N" is the N-th (from 0) child of that name, e.g. "GameScene/itemListDlg/content/Item Block#1".
 	public static GameObject Find(string path)
 	{
 		string[] names = path.Split('/');
 		GameObject go = StandIn.Roots.FirstOrDefault(r => r.name == names[0]);
 		for (int i = 1; go != null && i < names.Length; i++)
 		{
-			GameObject next = null;
-			foreach (Transform c in go.transform)
-				if (c.name == names[i]) { next = c.gameObject; break; }
-			go = next;
+			string[] part = names[i].Split('#');
+			int index = part.Length > 1 ? int.Parse(part[1]) : 0;
+			go = go.transform.Cast<Transform>().Select(c => c.gameObject)
+				.Where(c => c.name == part[0] && !StandIn.IsDestroying(c)).Skip(index).FirstOrDefault();
 		}
 		if (go == null) throw new ArgumentException("no object at " + path);
 		return go;

@@ -27,19 +27,23 @@ public class ConnManager : Singleton<ConnManager>
 	/// a timeout gives false. What a granted code unlocks is up to the caller.
 	/// </summary>
 	public void sendRedeemCode(string code, OnRedeemCodeDelegate callback) {
+		// A refused code is told to the player here; the caller only ends its waiting.
+		OnRedeemCodeDelegate done = delegate(bool bResult) {
+			if(!bResult) {
+				Singleton<GameManager>.Instance.getCurrScene().alert("S_ALERT_REDEEM_CODE_REFUSED");
+			}
+			if(callback != null) {
+				callback(bResult);
+			}
+		};
 		string url = getServerUrl() + "/redeem?code=" + Uri.EscapeDataString(code);
 		Utils.log("send redeem code: " + url);
 		MyHttpRequest.send(url, delegate(string responsedData) {
 			string answer = (responsedData != null) ? responsedData.Trim().ToLower() : string.Empty;
-			bool bResult = (answer == "1" || answer == "true");
-			if(callback != null) {
-				callback(bResult);
-			}
+			done(answer == "1" || answer == "true");
 		}, delegate(string errorMsg) {
 			Utils.logWarning("cannot redeem the code: " + errorMsg);
-			if(callback != null) {
-				callback(false);
-			}
+			done(false);
 		});
 	}//End of - sendRedeemCode
 }//End of - class

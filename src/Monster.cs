@@ -63,7 +63,7 @@ public class Monster : MyJsonObject
 		CheckOut,
 		Leaving,
 		Finished,
-		Entering,
+		Entering = Unknown, // a new or reset customer starts by passing by the shop
 	}
 
 	public enum WeaponFamiliar {

@@ -381,10 +381,17 @@ public static class Utils
 		return (found.Length > 0) ? found[0] : null;
 	}
 
+	// the renderer to measure: the object's own, or for a blank stand-in object of a scene or prefab (which
+	// stands for art not here) the one its GetComponent makes; null for an object without one
+	private static Renderer getMeasuredRenderer(GameObject go) {
+		Renderer r = getExisting<Renderer>(go);
+		return (r == null && getExisting<Graphic>(go) == null) ? go.GetComponent<SpriteRenderer>() : r;
+	}
+
 	// world size of the renderer bounds; a UI element (a Graphic on a RectTransform) gives its rect
 	// size; zero when there is neither
 	public static Vector2 getBoundarySize(this GameObject go) {
-		Renderer r = getExisting<Renderer>(go);
+		Renderer r = getMeasuredRenderer(go);
 		RectTransform rt = go.transform as RectTransform;
 		if (r != null) {
 			return r.bounds.size;
@@ -401,7 +408,7 @@ public static class Utils
 
 	// world centre of the renderer bounds (the position when there is no renderer)
 	private static Vector2 getBoundaryCenter(GameObject go) {
-		Renderer r = getExisting<Renderer>(go);
+		Renderer r = getMeasuredRenderer(go);
 		return (r != null) ? (Vector2)r.bounds.center : (Vector2)go.transform.position;
 	}
 
@@ -411,7 +418,7 @@ public static class Utils
 		if (img != null) {
 			return (img.sprite != null) ? new Vector2(img.sprite.rect.width, img.sprite.rect.height) : Vector2.zero;
 		}
-		SpriteRenderer sr = getExisting<SpriteRenderer>(go);
+		SpriteRenderer sr = getMeasuredRenderer(go) as SpriteRenderer;
 		if (sr != null && sr.sprite != null) {
 			return sr.sprite.bounds.size;
 		}

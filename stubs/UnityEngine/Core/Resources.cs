@@ -26,6 +26,7 @@ namespace UnityEngine
 			o = type == typeof(GameObject) || type == typeof(Object)
 				? new GameObject(name, true, false) { placeholder = true, fromPrefab = true }
 				: BlankAsset(type, name);
+			if (o is GameObject prefab) StandIn.ApplyLayout(prefab, path);
 			if ((object)o != null) cache[key] = o;
 			return o;
 		}

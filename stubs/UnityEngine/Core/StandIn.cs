@@ -202,6 +202,14 @@ namespace UnityEngine
 
 		internal static void ScheduleDestroy(Object obj, float t) => destroyQueue.Add((obj, Time.time + t));
 
+		// True for an object that this frame's end destroys (it, or a parent of it, was passed to Destroy).
+		public static bool IsDestroying(GameObject go)
+		{
+			for (Transform t = go.transform; (object)t != null; t = t.parent)
+				if (destroyQueue.Exists(d => d.due <= Time.time && ReferenceEquals(d.obj, t.gameObject))) return true;
+			return false;
+		}
+
 		static void RunDestroys()
 		{
 			foreach (var d in destroyQueue.ToArray())
@@ -332,13 +340,50 @@ namespace UnityEngine
 
 		// ---- placeholders ----
 
-		// A blank stand-in for a scene or prefab object: active, with a RectTransform, at its parent's origin.
+		// A blank stand-in for a scene or prefab object: active, with a RectTransform, at its parent's origin (or where
+		// the layout puts it).
 		internal static GameObject NewPlaceholder(string name, Transform parent, int depth)
 		{
 			bool inScene = (object)parent == null || parent.gameObject.inScene;
 			var go = new GameObject(name, true, inScene) { placeholder = true, placeholderDepth = depth, fromPrefab = parent?.gameObject.fromPrefab ?? false };
 			if ((object)parent != null) go.transform.AttachTo(parent);
+			string path = name;
+			for (Transform t = parent; (object)t != null; t = t.parent) path = t.name + "/" + path;
+			ApplyLayout(go, path);
 			return go;
+		}
+
+		static Dictionary<string, float[]> layout;
+
+		// The few places and sizes of the scenes and prefabs that the game measures (Resources/Layout.json: "Scene/path"
+		// or "Prefabs/name" -> [x, y, width, height] in world units): a world position and a blank sprite of that size.
+		// A scene object's children listed there are made with it (the game walks them: the map's lands).
+		internal static void ApplyLayout(GameObject go, string path)
+		{
+			if (layout == null)
+			{
+				TextAsset file = Resources.Load<TextAsset>("Layout");
+				layout = new Dictionary<string, float[]>(file == null ? new Dictionary<string, float[]>()
+					: System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, float[]>>(file.text), StringComparer.OrdinalIgnoreCase);
+			}
+			if (!layout.TryGetValue(path, out float[] v)) return;
+			if (go.inScene) go.transform.position = new Vector3(v[0], v[1], 0f);
+			((SpriteRenderer)go.CreateComponent(typeof(SpriteRenderer))).sprite = new Sprite(go.name, v[2] * 100f, v[3] * 100f);
+			if (go.inScene)
+				foreach (string k in layout.Keys.ToArray())
+					if (k.StartsWith(path + "/", StringComparison.OrdinalIgnoreCase) && k.IndexOfAny(new[] { '/', '#' }, path.Length + 1) < 0)
+						NewPlaceholder(k.Substring(path.Length + 1), go.transform, go.placeholderDepth + 1);
+		}
+
+		// Editor-set numbers of a placeholder's component (Layout.json "Scene/path#Type.field": [value]).
+		static void ApplyLayoutFields(Component c)
+		{
+			string path = c.gameObject.name;
+			for (Transform t = c.transform.parent; (object)t != null; t = t.parent) path = t.name + "/" + path;
+			string prefix = path + "#" + c.GetType().Name + ".";
+			foreach (var e in layout ?? new Dictionary<string, float[]>())
+				if (e.Key.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) && c.GetType().GetField(e.Key.Substring(prefix.Length)) is FieldInfo f)
+					f.SetValue(c, Convert.ChangeType(e.Value[0], f.FieldType));
 		}
 
 		static readonly Dictionary<string, string> concreteKinds = new Dictionary<string, string>
@@ -353,6 +398,9 @@ namespace UnityEngine
 			// A game's abstract class: the prefab carries the subclass its name starts with (e.g. "tree_1" -> Tree).
 			if (t.IsAbstract && t.Assembly != typeof(Object).Assembly)
 				return t.Assembly.GetTypes().FirstOrDefault(x => !x.IsAbstract && t.IsAssignableFrom(x) && objectName.StartsWith(x.Name, StringComparison.OrdinalIgnoreCase));
+			// A game's class wired in the editor to a subclass that the field names (languageDlg -> LanguageDialog).
+			if (!t.IsAbstract && t.Assembly != typeof(Object).Assembly && !IsLeaf(t))
+				return t.Assembly.GetTypes().FirstOrDefault(x => t.IsAssignableFrom(x) && string.Equals(x.Name, objectName.Replace("Dlg", "Dialog"), StringComparison.OrdinalIgnoreCase)) ?? t;
 			if (t.IsAbstract || t.IsInterface || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
 			return t;
 		}
@@ -374,6 +422,9 @@ namespace UnityEngine
 			Component c = go.CreateComponent(type);
 			// A blank label holds "0": scene labels that the game reads back as numbers (MapScene's stamina) parse.
 			if (c is UI.Text label) label.text = "0";
+			// Missing art: a blank sprite, so sizes measured from the placeholder's renderer are not zero.
+			if (c is SpriteRenderer sr && sr.sprite == null) sr.sprite = new Sprite(go.name);
+			if (go.placeholder) ApplyLayoutFields(c);
 			awakeQueue.Add(c);
 			fillDepth++;
 			try { FillFields(c, go.placeholderDepth); }
