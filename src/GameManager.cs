@@ -93,12 +93,13 @@ public class GameManager : Singleton<GameManager>
 		this.playerSkillDic = loadTable("playerSkills");
 		this.achievementData = loadJson("achievements");
 
-		// Each pack costs gems for a fixed amount of gold; the dialog numbers them from 1.
+		// Each pack costs gems for a fixed amount of gold; the dialog numbers them from 1. The sizes
+		// meet the dialog's coin animation steps (4, 12 from 20000, 30 from 200000).
 		this.goldProducts = new List<GoldProduct>();
 		this.goldProducts.Add(GoldProduct.getInstance("1,000 G", 1000, 10));
 		this.goldProducts.Add(GoldProduct.getInstance("6,000 G", 6000, 50));
-		this.goldProducts.Add(GoldProduct.getInstance("15,000 G", 15000, 100));
-		this.goldProducts.Add(GoldProduct.getInstance("50,000 G", 50000, 300));
+		this.goldProducts.Add(GoldProduct.getInstance("20,000 G", 20000, 150));
+		this.goldProducts.Add(GoldProduct.getInstance("200,000 G", 200000, 1000));
 
 		this.bInitialized = true;
 	}//End of - init

@@ -32,6 +32,20 @@ namespace ChartboostSDK
 
 		static bool bInterstitial, bRewardedVideo;
 
+		// For StandIn.Reset: a new run starts with no listeners (the game's ADManager adds its own once).
+		internal static void Reset()
+		{
+			didFailToLoadInterstitial = didFailToLoadRewardedVideo = didFailToLoadInPlay = null;
+			didFailToRecordClick = null;
+			didDismissInterstitial = didCloseInterstitial = didClickInterstitial = didCacheInterstitial = null;
+			didDismissRewardedVideo = didCloseRewardedVideo = didClickRewardedVideo = didCacheRewardedVideo = null;
+			didCacheInPlay = willDisplayVideo = null;
+			shouldDisplayInterstitial = shouldDisplayRewardedVideo = null;
+			didCompleteRewardedVideo = null;
+			didPauseClickForConfirmation = null;
+			bInterstitial = bRewardedVideo = false;
+		}
+
 		public static void cacheInterstitial(CBLocation location) { bInterstitial = true; didCacheInterstitial?.Invoke(location); }
 		public static void cacheRewardedVideo(CBLocation location) { bRewardedVideo = true; didCacheRewardedVideo?.Invoke(location); }
 		public static void cacheInPlay(CBLocation location) { didCacheInPlay?.Invoke(location); }

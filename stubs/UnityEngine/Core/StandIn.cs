@@ -336,6 +336,7 @@ namespace UnityEngine
 			Resources.Clear();
 			EventSystem.currentSystem = null;
 			DG.Tweening.DOTween.tweens.Clear();
+			ChartboostSDK.Chartboost.Reset();
 		}
 
 		// ---- placeholders ----
@@ -356,7 +357,8 @@ namespace UnityEngine
 		static Dictionary<string, float[]> layout;
 
 		// The few places and sizes of the scenes and prefabs that the game measures (Resources/Layout.json: "Scene/path"
-		// or "Prefabs/name" -> [x, y, width, height] in world units): a world position and a blank sprite of that size.
+		// or "Prefabs/name" -> [x, y, width, height] in world units: a world position and a blank sprite of that size;
+		// or [width, height]: a UI panel, a blank Image of that size).
 		// A scene object's children listed there are made with it (the game walks them: the map's lands).
 		internal static void ApplyLayout(GameObject go, string path)
 		{
@@ -367,6 +369,12 @@ namespace UnityEngine
 					: System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, float[]>>(file.text), StringComparer.OrdinalIgnoreCase);
 			}
 			if (!layout.TryGetValue(path, out float[] v)) return;
+			if (v.Length == 2)
+			{
+				go.CreateComponent(typeof(UI.Image));
+				((RectTransform)go.transform).sizeDelta = new Vector2(v[0], v[1]);
+				return;
+			}
 			if (go.inScene) go.transform.position = new Vector3(v[0], v[1], 0f);
 			((SpriteRenderer)go.CreateComponent(typeof(SpriteRenderer))).sprite = new Sprite(go.name, v[2] * 100f, v[3] * 100f);
 			if (go.inScene)
@@ -383,7 +391,7 @@ namespace UnityEngine
 			string prefix = path + "#" + c.GetType().Name + ".";
 			foreach (var e in layout ?? new Dictionary<string, float[]>())
 				if (e.Key.StartsWith(prefix, StringComparison.OrdinalIgnoreCase) && c.GetType().GetField(e.Key.Substring(prefix.Length)) is FieldInfo f)
-					f.SetValue(c, Convert.ChangeType(e.Value[0], f.FieldType));
+					f.SetValue(c, f.FieldType.IsEnum ? Enum.ToObject(f.FieldType, (int)e.Value[0]) : Convert.ChangeType(e.Value[0], f.FieldType));
 		}
 
 		static readonly Dictionary<string, string> concreteKinds = new Dictionary<string, string>
@@ -395,12 +403,16 @@ namespace UnityEngine
 		static Type Concrete(Type t, string objectName)
 		{
 			if (t.Assembly == typeof(Object).Assembly && concreteKinds.TryGetValue(t.Name, out string n)) return typeof(Object).Assembly.GetType(n);
+			// The game adds and removes a Draggable itself while the shop is arranged: no scene or prefab object has one.
+			if (t.Name == "Draggable") return null;
 			// A game's abstract class: the prefab carries the subclass its name starts with (e.g. "tree_1" -> Tree).
 			if (t.IsAbstract && t.Assembly != typeof(Object).Assembly)
 				return t.Assembly.GetTypes().FirstOrDefault(x => !x.IsAbstract && t.IsAssignableFrom(x) && objectName.StartsWith(x.Name, StringComparison.OrdinalIgnoreCase));
 			// A game's class wired in the editor to a subclass that the field names (languageDlg -> LanguageDialog).
 			if (!t.IsAbstract && t.Assembly != typeof(Object).Assembly && !IsLeaf(t))
-				return t.Assembly.GetTypes().FirstOrDefault(x => t.IsAssignableFrom(x) && string.Equals(x.Name, objectName.Replace("Dlg", "Dialog"), StringComparison.OrdinalIgnoreCase)) ?? t;
+				return t.Assembly.GetTypes().FirstOrDefault(x => t.IsAssignableFrom(x) && (string.Equals(x.Name, objectName.Replace("Dlg", "Dialog"), StringComparison.OrdinalIgnoreCase)
+					// or a prefab named after what its sprite class shows ("weapon_rack(Clone)" -> RackSprite).
+					|| x.Name.EndsWith("Sprite") && objectName.Replace("(Clone)", "").EndsWith(x.Name.Substring(0, x.Name.Length - 6), StringComparison.OrdinalIgnoreCase))) ?? t;
 			if (t.IsAbstract || t.IsInterface || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
 			return t;
 		}
@@ -416,6 +428,8 @@ namespace UnityEngine
 		internal static Component AddPlaceholderComponent(GameObject go, Type type, bool sceneClass = false)
 		{
 			if (!typeof(Component).IsAssignableFrom(type) || (!sceneClass && IsSceneType(type))) return null;
+			// An object carries one class of a game hierarchy: a rack's EquipmentSprite is never also a MonsterSprite.
+			if (!sceneClass && go.components.Any(x => GameRoot(x.GetType()) is Type r && r == GameRoot(type))) return null;
 			type = Concrete(type, go.name);
 			if (type == null) return null;
 			if (typeof(Transform).IsAssignableFrom(type)) return go.transform is RectTransform || type == typeof(Transform) ? go.transform : null;
@@ -488,6 +502,14 @@ namespace UnityEngine
 			return typeof(Object).IsAssignableFrom(ft) ? Resources.BlankAsset(ft, name) : null;
 		}
 
+		// The outermost game class above a game component type (MyObject for a RackSprite), or null for an engine type.
+		static Type GameRoot(Type t)
+		{
+			if (t.Assembly == typeof(Object).Assembly) return null;
+			while (t.BaseType != null && t.BaseType.Assembly == t.Assembly) t = t.BaseType;
+			return t;
+		}
+
 		static readonly Dictionary<Type, bool> leaves = new Dictionary<Type, bool>();
 		static bool IsLeaf(Type t)
 		{
@@ -533,7 +555,8 @@ namespace UnityEngine
 		// A tap on a world object: Fire1 down over it for one frame (OnMouseDown), then up (OnMouseUp, OnMouseUpAsButton).
 		public static void Click(GameObject go)
 		{
-			Vector3 p = ScreenPoint(go.transform.position);
+			// A hair above the pivot: on the object even where its clickable area starts at the pivot (a creature's feet).
+			Vector3 p = ScreenPoint(go.transform.position + new Vector3(0f, 0.01f, 0f));
 			GameObject target = Clickable(go) ? go : null;
 			MouseFrame(target, p, true, false, "OnMouseDown");
 			MouseFrame(target, p, false, true, "OnMouseUp", "OnMouseUpAsButton");

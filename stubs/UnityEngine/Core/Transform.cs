@@ -98,7 +98,8 @@ namespace UnityEngine
 			{
 				Transform next = null;
 				foreach (Transform c in cur.children) if (c.gameObject.name == part) { next = c; break; }
-				if ((object)next == null && cur.gameObject.placeholder)
+				// An asset-named child ("icon_thief", "anim_comprehend") is one the game makes itself when Find finds none.
+				if ((object)next == null && cur.gameObject.placeholder && !part.Contains('_'))
 					next = StandIn.NewPlaceholder(part, cur, cur.gameObject.placeholderDepth).transform;
 				if ((object)next == null) return null;
 				cur = next;
