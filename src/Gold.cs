@@ -3,7 +3,6 @@ using UnityEngine;
 public class Gold : CollectableObject {
 	public int value = 0;
 	public bool bFromPlayer = false;
-	public bool bForEnemy = false;
 
 	public static Gold getInstanceByLv(int monsterLv, float extraFactor = 1f)
 	{

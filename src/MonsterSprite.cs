@@ -795,7 +795,7 @@ public class MonsterSprite : MyObject
         {
             if (spriteName != null && canvas != null)
             {
-                Transform sprTransform = canvas.transform.Find(spriteName);
+                Transform sprTransform = specialIconsPanel.transform.Find(spriteName);
                 if (sprTransform != null)
                 {
                     return sprTransform.gameObject;

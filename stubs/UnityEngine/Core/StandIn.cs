@@ -562,11 +562,11 @@ namespace UnityEngine
 			MouseFrame(target, p, false, true, "OnMouseUp", "OnMouseUpAsButton");
 		}
 
-		// Press over go, move to the world point over a few frames (OnMouseDrag each), release there.
+		// Press over go (where Click presses), move to the world point over a few frames (OnMouseDrag each), release there.
 		public static void Drag(GameObject go, Vector2 worldTarget)
 		{
 			const int steps = 6;
-			Vector3 from = ScreenPoint(go.transform.position), to = ScreenPoint(new Vector3(worldTarget.x, worldTarget.y, go.transform.position.z));
+			Vector3 from = ScreenPoint(go.transform.position + new Vector3(0f, 0.01f, 0f)), to = ScreenPoint(new Vector3(worldTarget.x, worldTarget.y, go.transform.position.z));
 			GameObject target = Clickable(go) ? go : null;
 			MouseFrame(target, from, true, false, "OnMouseDown");
 			for (int i = 1; i <= steps; i++) MouseFrame(target, Vector3.Lerp(from, to, i / (float)steps), false, false, "OnMouseDrag");
