@@ -255,7 +255,7 @@ public class Item : MyJsonObject
 	}
 
 	/// <summary>
-	/// Reads the common prototype keys (see /work/contracts/item-prototype-keys.md). Every stat is
+	/// Reads the common prototype keys (hp, mp, con, str, dex, inte, r_extraExp, materials, filename). Every stat is
 	/// reset, so a reload before feedAttr never compounds the scaling.
 	/// </summary>
 	protected virtual bool loadPrototypeData(JsonData jsonData)

@@ -19,12 +19,12 @@ public class MapAdventureTests : GameTest
 	}
 
 	// Map -> the land -> pick the first customers -> go.
-	void SetOff(int picks, int land = 1)
+	void SetOff(int picks, int land = 1, float wait = 3)
 	{
 		if (!data.isUnlockedLandIndex(land)) data.addUnlockedLandIndex(land);
 		Run("call GameScene doMap\nwait 2\nclick \"MapScene/map/land " + land + "\"\nwait 1\ncall MapScene/landInfoDlg doPickCompanions\nwait 1");
 		for (int i = 0; i < picks; i++) Run("call \"MapScene/companionListDlg/displayPanel/Companion Block " + i + "\" doSelectBlock");
-		Run("call MapScene/companionListDlg doOkay\nwait 1\ncall MapScene/landInfoDlg doAdventure\nwait 3");
+		Run("call MapScene/companionListDlg doOkay\nwait 1\ncall MapScene/landInfoDlg doAdventure\nwait " + wait);
 	}
 
 	// The player walks at each living human in turn (a tap on it); the companions fight them. Passing the exit
@@ -190,7 +190,11 @@ public class MapAdventureTests : GameTest
 		ResourceObject res = Nearest(c => c.GetComponent<Tree>() != null).GetComponent<ResourceObject>();
 		int amount = res.amount;
 		ItemMaterial.Type mat = res.matType;
-		Assert.True(Tap(res.gameObject, () => (res == null || res.amount < amount) && data.getPickedMaterials().ContainsKey(mat)));
+		Assert.True(Tap(res.gameObject, () => res == null || res.amount < amount));
+		// the wood hops off the tree; a piece out of the player's reach is picked with a tap
+		ItemMaterial wood = layer.Cast<Transform>().Select(c => c.GetComponent<ItemMaterial>()).Where(m => m != null && m.type == mat)
+			.OrderBy(m => Vector2.Distance(adv.getPlayer().getFootPos(), m.transform.position)).FirstOrDefault();
+		Assert.True(Tap(wood?.gameObject, () => (res == null || res.amount < amount) && data.getPickedMaterials().ContainsKey(mat)));
 		Assert.Equal(data.getPickedMaterials().Keys.OrderBy(k => k), data.getRevealedMaterials(3).OrderBy(k => k));
 		int picked = data.getPickedMaterials().Values.Sum();
 		GameObject chest = Nearest(c => c.name == "Chest");
@@ -290,7 +294,9 @@ public class MapAdventureTests : GameTest
 	{
 		EnterShop();
 		Team(1, 60, 40);
-		SetOff(1, 44);
+		SetOff(1, 44, 0.1f);
+		// the blow comes as the land opens: its humans (Lv 96+) could strike the player down within a second
+		while (AdventureScene.instance == null || !AdventureScene.instance.getHumans().Any(h => h.dataobj.bBoss)) StandIn.Step();
 		AdventureScene adv = AdventureScene.instance;
 		MonsterSprite king = adv.getHumans().Single(h => h.dataobj.bBoss);
 		Assert.Equal(Monster.Type.King, king.dataobj.type);
@@ -344,11 +350,15 @@ public class MapAdventureTests : GameTest
 		Next("AdventureScene", 157);
 		// an order by dragging a companion, then the command, bribe and totem buttons
 		MonsterSprite comp = adv.getMonsters()[1];
-		// (pressed on its body: a monster takes presses above its feet)
+		// (pressed on its body: a monster takes presses above its feet; again if a blow it was already
+		// swinging at a human cut the walk short)
 		GameObject finger = new GameObject("finger");
-		finger.transform.position = comp.getFootPos() + new Vector2(0f, 0.5f);
-		StandIn.Drag(finger, comp.getFootPos() + new Vector2(1.5f, 0.5f));
-		Run("wait 3");
+		for (int i = 0; i < 5 && adv.tutorial.state < 158; i++)
+		{
+			finger.transform.position = comp.getFootPos() + new Vector2(0f, 0.5f);
+			StandIn.Drag(finger, comp.getFootPos() + new Vector2(1.5f, 0.5f));
+			Run("wait 3");
+		}
 		Assert.True(adv.btnCommand.activeSelf);
 		Next("AdventureScene", 159);
 		Run("call AdventureScene doCommand\nwait 2");
