@@ -2,6 +2,7 @@
 // host's commands (Commands.Run), as a player at the console would.
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +15,8 @@ public abstract class GameTest : IDisposable
 	protected GameTest()
 	{
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", saveDir);
+		// The game's dice start from one seed in every test, so a test plays the same game on every run.
+		typeof(Utils).GetField("rand", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Random(1));
 		StandIn.Reset();
 		GameData.instance = null;
 		TempData.instance = null;

@@ -296,7 +296,7 @@ public class MapAdventureTests : GameTest
 		Team(1, 60, 40);
 		SetOff(1, 44, 0.1f);
 		// the blow comes as the land opens: its humans (Lv 96+) could strike the player down within a second
-		while (AdventureScene.instance == null || !AdventureScene.instance.getHumans().Any(h => h.dataobj.bBoss)) StandIn.Step();
+		for (int f = 0; f < 300 && (AdventureScene.instance == null || !AdventureScene.instance.getHumans().Any(h => h.dataobj.bBoss)); f++) StandIn.Step();
 		AdventureScene adv = AdventureScene.instance;
 		MonsterSprite king = adv.getHumans().Single(h => h.dataobj.bBoss);
 		Assert.Equal(Monster.Type.King, king.dataobj.type);
@@ -350,14 +350,16 @@ public class MapAdventureTests : GameTest
 		Next("AdventureScene", 157);
 		// an order by dragging a companion, then the command, bribe and totem buttons
 		MonsterSprite comp = adv.getMonsters()[1];
-		// (pressed on its body: a monster takes presses above its feet; again if a blow it was already
-		// swinging at a human cut the walk short)
+		// (pressed on a part of its body no other creature covers: a monster takes presses above its feet;
+		// again if a blow it was already swinging at a human cut the walk short)
 		GameObject finger = new GameObject("finger");
-		for (int i = 0; i < 5 && adv.tutorial.state < 158; i++)
+		for (int i = 0; i < 10 && adv.tutorial.state < 158; i++)
 		{
-			finger.transform.position = comp.getFootPos() + new Vector2(0f, 0.5f);
+			Vector2 press = new[] { 0f, -0.4f, 0.4f }.SelectMany(dx => new[] { 0.5f, 1.3f }, (dx, dy) => comp.getFootPos() + new Vector2(dx, dy))
+				.FirstOrDefault(p => !adv.getMonsters().Concat(adv.getHumans()).Any(m => m != comp && m.getResponsibleArea().Contains(p)), Vector2.zero);
+			finger.transform.position = press == Vector2.zero ? comp.getFootPos() + new Vector2(0f, 0.5f) : press;
 			StandIn.Drag(finger, comp.getFootPos() + new Vector2(1.5f, 0.5f));
-			Run("wait 3");
+			Run("wait 2");
 		}
 		Assert.True(adv.btnCommand.activeSelf);
 		Next("AdventureScene", 159);
