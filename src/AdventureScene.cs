@@ -298,6 +298,7 @@ public class AdventureScene : MyScene {
 		ms.pivotPos = pos;
 		if (bHumanSide) {
 			humans.Add(ms);
+			ms.hurtDic = new Dictionary<MonsterSprite, int>();
 		}
 		else {
 			monsters.Add(ms);

@@ -57,6 +57,13 @@ public class MonsterListDialog : MyDialog
 				updateDisplay();
 			}
 			displayPanel.transform.localPosition = new Vector2(0f, 0f);
+			if (scene.bTutorialEnabled && function == Function.Normal)
+			{
+				Utils.delayProcess(ANIM_DURATION_SLIDE, delegate
+				{
+					scene.showTutorial(61);
+				}, null);
+			}
 			return true;
 		}
 		return false;

@@ -5,13 +5,12 @@ using Xunit;
 // Jobs 24-28: the decomposer, transformer and duplicator, pickups on the shop floor, reward videos.
 public class MachineTests : GameTest
 {
-	// A machine set on the floor, and the player standing away from the drop spots so only taps collect.
+	// A machine set on the floor.
 	Equipment Place(Equipment.Type type)
 	{
 		Equipment eq = Equipment.getInstance(type);
 		eq.x = 2; eq.y = 1;
 		data.addEquipment(eq);
-		data.playerData.shopPosition = new Vector3(-2, -1, 0);
 		return eq;
 	}
 
@@ -106,6 +105,9 @@ public class MachineTests : GameTest
 		Item lost = Weapon.getInstance(Weapon.Type.Sword, 1);
 		data.addLostItem(lost);
 		EnterShop();
+		// Saved gold and new garbage lie on the floor, away from the player's start, until tapped.
+		Run("wait 3");
+		Assert.Single(data.getLostGolds());
 		Assert.Equal(2, data.getGarbages().Count);
 		int value = data.getGarbages()[0].value;
 		Run("click \"GameScene/objectLayer/Gold(Clone)\"\nwait 1");

@@ -244,4 +244,20 @@ public class MainMenuTests : GameTest
 		Assert.Equal(53, tutorialState);
 		Assert.Equal(30, data.getGem());
 	}
+
+	[Fact]
+	public void CustomersButtonMovesTheTutorialOnToItsEnd()
+	{
+		// Step 57 is where the tutorial saves after the tavern hire.
+		data.setStoryTriggered(StoryView.Index.Begin);
+		data.tutorialState = 57;
+		Run("call MainScene doPlay\nwait 3");
+		Tap(3);
+		Assert.Equal(60, tutorialState);
+		Run("call GameScene doShowCustomers\nwait 3");
+		Assert.Equal(61, tutorialState);
+		Assert.Contains("Each customer has a level", Run("tree GameScene/tutorial"));
+		Tap(6);
+		Assert.Equal(67, data.tutorialState);
+	}
 }

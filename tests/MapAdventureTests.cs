@@ -149,7 +149,12 @@ public class MapAdventureTests : GameTest
 		Assert.Equal(3, TempData.instance.companions.Count);
 		Run("call AdventureScene doCommand");
 		Assert.Equal(Const.Command.Fight, adv.getCommand());
+		int gold = TempData.instance.companions.Sum(m => m.money);
+		int worth = adv.getHumans().Sum(h => h.dataobj.calculateDeadExp());
 		Assert.True(ClearLand(adv));
+		// The kills' exp and gold are shared among the companions by the damage each dealt.
+		Assert.True(TempData.instance.getEarnedExpDic().Values.Sum() > worth / 2);
+		Assert.True(TempData.instance.companions.Sum(m => m.money) > gold);
 		Assert.Contains("Portal [Portal", Run("wait 0.5\ntree AdventureScene/objectLayer"));
 
 		Assert.Contains("Leave this territory", Run("click AdventureScene/objectLayer/ExitArea\nwait 0.5\ntree AdventureScene/confirmDlg"));

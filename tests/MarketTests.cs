@@ -124,9 +124,8 @@ public class MarketTests : GameTest
 	public void PassersByWalkAcrossAndBackLeadsToTheShop()
 	{
 		EnterMarket(0);
-		// The scene's layout (absent here): spawn lanes off both sides, pass areas in the middle.
-		foreach (var (name, x) in new[] { ("leftSpawnArea", -4f), ("leftSpawnArea2", -4f), ("rightSpawnArea", 4f), ("rightSpawnArea2", 4f) })
-			Commands.Find("MarketScene/" + name).transform.position = new Vector3(x, name.EndsWith("2") ? -1 : 0, 0);
+		// The player walks to a shop and stays there.
+		Assert.Contains("Player [Player", Run("click MarketScene/tavern/area\nwait 3\ncall MarketScene/tavernDlg hide\ntree MarketScene/monsterLayer"));
 		// Those placed at the start have left by then; new ones keep coming from the sides.
 		Run("wait 20");
 		Assert.Contains(Enumerable.Range(0, 10), i => Run("wait 1\ntree MarketScene/monsterLayer").Contains("Orc [MonsterSprite"));
