@@ -1,5 +1,4 @@
 using System.IO;
-using UnityEngine;
 using Xunit;
 
 // Jobs 24-28: the decomposer, transformer and duplicator, pickups on the shop floor, reward videos.
