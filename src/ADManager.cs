@@ -161,8 +161,9 @@ public class ADManager : Singleton<ADManager> {
 
     private IEnumerator processShowUnityAD() {
         string zoneId = null;   // null => (default) whole video playback
-        // Polls once per frame until the default placement is ready.
-        while (!Advertisement.IsReady(zoneId)) {
+        // Polls once per frame until the default placement is ready, for at most the auto hide duration.
+        float waitEnd = Time.realtimeSinceStartup + AUTO_HIDE_LOADING_DURATION;
+        while (!Advertisement.IsReady(zoneId) && Time.realtimeSinceStartup < waitEnd) {
             yield return null;
         }
 

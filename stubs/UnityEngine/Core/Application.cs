@@ -32,6 +32,7 @@ namespace UnityEngine
 		public static float deltaTime => StandIn.FrameTime;
 		public static float time => (float)(StandIn.frameCount * (double)StandIn.FrameTime);
 		public static int frameCount => StandIn.frameCount;
+		public static float realtimeSinceStartup => time;
 	}
 
 	public static class Screen
