@@ -439,17 +439,17 @@ public class Armor :Item
 		if( r_dodgeChance > 800 ) {
 			r_dodgeChance = 800;
 		}
-		if( r_fireResist > DEFAULT_DURABILITY ) {
-			r_fireResist = DEFAULT_DURABILITY;
+		if( r_fireResist > ELEMENTAL_RESIST ) {
+			r_fireResist = ELEMENTAL_RESIST;
 		}
-		if( r_iceResist > DEFAULT_DURABILITY ) {
-			r_iceResist = DEFAULT_DURABILITY;
+		if( r_iceResist > ELEMENTAL_RESIST ) {
+			r_iceResist = ELEMENTAL_RESIST;
 		}
-		if( r_lightningResist > DEFAULT_DURABILITY ) {
-			r_lightningResist = DEFAULT_DURABILITY;
+		if( r_lightningResist > ELEMENTAL_RESIST ) {
+			r_lightningResist = ELEMENTAL_RESIST;
 		}
-		if( r_poisonResist > DEFAULT_DURABILITY ) {
-			r_poisonResist = DEFAULT_DURABILITY;
+		if( r_poisonResist > ELEMENTAL_RESIST ) {
+			r_poisonResist = ELEMENTAL_RESIST;
 		}
 	}
 			
