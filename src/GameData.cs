@@ -1419,11 +1419,16 @@ public class GameData : MyJsonObject
                     // locale through GameData.instance rather than this. If ToObject throws on
                     // malformed text, control jumps to the catch before this line, so the previous
                     // instance, possibly null, is returned unchanged.
+                    GameData prevInstance = GameData.instance;
                     GameData.instance = new GameData();
-                    GameData.instance.parseJSON(jsonData);
-                    // This runs after parseJSON so that monsters, equipment and the locale are
-                    // rebuilt from the loaded values. init also clears the picked-up resources.
-                    GameData.instance.init();
+                    if(GameData.instance.parseJSON(jsonData)) {
+                        // This runs after parseJSON so that monsters, equipment and the locale are
+                        // rebuilt from the loaded values. init also clears the picked-up resources.
+                        GameData.instance.init();
+                    }else {
+                        Utils.logWarning("cannot parse the game data file!");
+                        GameData.instance = prevInstance;
+                    }
                 }else {
                     Utils.logWarning("cannot find the game data file!");
                     // reset keeps the language, volumes, flags and total play time of an existing

@@ -125,6 +125,14 @@ public class MainMenuTests : GameTest
 		Run("call GameScene doBack\nwait 2");
 		Reboot();
 		Assert.Equal(750, data.playerData.money);
+
+		// A save that lacks a key it needs starts a new game.
+		string latest = GameData.getLatestFile().FullName;
+		File.WriteAllText(latest, File.ReadAllText(latest).Replace("\"customers\"", "\"lostCustomers\""));
+		Reboot();
+		Assert.Equal(0, data.playerData.money);
+		Assert.NotNull(data.getCustomers());
+		Assert.Contains("New Game", Run("tree MainScene/btnPlay"));
 	}
 
 	[Fact]
