@@ -2556,7 +2556,7 @@ public class GameScene : MyScene {
 
 	/// <summary>
 	/// The doors slide over 5 s when animated. Their navigation obstacles are off while they move
-	/// and are switched back on afterwards. In the instant path the obstacle state follows whether
+	/// and afterwards follow whether the shop is closed. In the instant path the obstacle state follows whether
 	/// the shop is closed, so an open shop lets monsters path through the doorway.
 	/// </summary>
 	private void updateDoorPos(bool bAnimation = false) {
@@ -2572,8 +2572,8 @@ public class GameScene : MyScene {
 			rightDoor.GetComponent<PolyNavObstacle>().enabled = false;
 			Utils.delayProcess(duration, delegate() {
 				bDoorAnimating = false;
-				leftDoor.GetComponent<PolyNavObstacle>().enabled = true;
-				rightDoor.GetComponent<PolyNavObstacle>().enabled = true;
+				leftDoor.GetComponent<PolyNavObstacle>().enabled = bClosed;
+				rightDoor.GetComponent<PolyNavObstacle>().enabled = bClosed;
 			});
 		}
 		else {
