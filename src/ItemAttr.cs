@@ -289,7 +289,7 @@ public class ItemAttr : MyJsonObject
 		try {
 			// Any missing key or wrong value type throws, is logged, and makes this return false.
 			type = (Type)obj["type"].AsInt;
-			factor = (float)obj["factor"].AsInt;
+			factor = obj["factor"].AsFloat;
 			value = obj["value"].AsInt;
 			return true;
 		}
