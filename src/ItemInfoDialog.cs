@@ -440,21 +440,21 @@ public class ItemInfoDialog : MyDialog {
 						}
 						else if (mode == Mode.Repair) {
 							gobj = btnRepair;
-							if (item.durability < item.maxDurability) {
+							if (item.durability >= item.maxDurability) {
 								bDisable = true;
 							}
 						}
 						else if (mode == Mode.Upgrade) {
 							gobj = btnUpgrade;
-							if (item.level < 10) {
+							if (item.level >= 10) {
 								bDisable = true;
 							}
 						}
 						gobj.SetActive(true);
 						if (bDisable) {
-							Utils.disableButton(btnEnchant);
+							Utils.disableButton(gobj);
 						} else {
-							Utils.enableButton(btnEnchant);
+							Utils.enableButton(gobj);
 						}
 					}
 				}
@@ -712,12 +712,14 @@ public class ItemInfoDialog : MyDialog {
 		Dictionary<ItemMaterial.Type, int> dict = item.getMaterialsForUpgrade();
 		// Materials are checked again after confirmation, because only the confirmation listed
 		// them. One missing type is enough to stop the upgrade.
-		foreach(ItemMaterial.Type type in dict.Keys) {
-			int require = dict[type];
-			int have = GameData.instance.getMaterialNumber(type);
-			if (have < require) {
-				enough = false;
-				break;
+		if (dict != null) {
+			foreach(ItemMaterial.Type type in dict.Keys) {
+				int require = dict[type];
+				int have = GameData.instance.getMaterialNumber(type);
+				if (have < require) {
+					enough = false;
+					break;
+				}
 			}
 		}
 		
