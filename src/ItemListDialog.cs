@@ -87,11 +87,11 @@ public class ItemListDialog : MyDialog
 			string spriteName = item.getSpriteFilename();
 			Sprite sprite = Utils.getSpriteFromSheet(spriteName, "items_atlas");
 			
-			// The clone is created before the sprite check, so an item without a sprite leaves an
-			// inactive, unparented clone and stops the chain here.
-			GameObject block = (GameObject) GameObject.Instantiate(templateBlock);	
+			// The clone is created only after the sprite check; an item without a sprite is
+			// skipped and the chain goes on with the next item.
 			if (sprite != null)
 			{
+				GameObject block = (GameObject) GameObject.Instantiate(templateBlock);
 				block.name = "Item Block";
 				block.transform.SetParent(displayPanel.transform);
 				block.SetActive(true);
@@ -287,6 +287,10 @@ public class ItemListDialog : MyDialog
 				remainDatas.RemoveAt(0);
 				
 				yield return new WaitForSeconds(SHOW_NEXT_DATA_DELAY);
+				StartCoroutine(showNextData());
+			}
+			else {
+				remainDatas.RemoveAt(0);
 				StartCoroutine(showNextData());
 			}
 		}
