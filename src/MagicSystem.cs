@@ -408,12 +408,12 @@ public class MagicSystem : MonoBehaviour {
 				bullet.master = caster;
 				bullet.target = target;
 
+				int jump = i;
 				bullet.onHitCB = delegate (Bullet _b) {
 					MonsterSprite tg = _b.target;
 					if (tg.isAlive()) {
-						// The lambda captures the loop variable i, so the falloff uses its value
-						// when the beam hits, which may be higher than the jump that launched it.
-						float factor = (1 - i * magic.effectFactor) * levelFactor;
+						// The falloff uses the jump index copied when this beam was launched.
+						float factor = (1 - jump * magic.effectFactor) * levelFactor;
 						int points = caster.dataobj.getRandomIntelligencePoints();
 						int increment = Mathf.RoundToInt(points * factor * extraEffectFactor);
 						if (tg.increaseHp(increment))
