@@ -320,8 +320,8 @@ public class MainScene : MyScene
 			}
 		}
 		
-		// Backspace resets the game data and reapplies the localized texts.
-		if (Input.GetKeyUp(KeyCode.Backspace)) {
+		// In developer mode, Backspace resets the game data and reapplies the localized texts.
+		if (Input.GetKeyUp(KeyCode.Backspace) && GameData.instance != null && GameData.instance.bDeveloperMode) {
 			GameData.reset(true);
 			resetText();
 		}

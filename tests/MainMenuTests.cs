@@ -84,7 +84,10 @@ public class MainMenuTests : GameTest
 		Assert.Contains("新遊戲", Run("tree MainScene/btnPlay"));
 		Assert.False(Directory.Exists(GameData.getSavedGameDirPath()));
 
-		// Backspace wipes the settings too.
+		// Backspace wipes the settings too, in developer mode only.
+		Run("key Backspace");
+		Assert.Equal(Const.Language.TraditionalChinese, data.getLanguage());
+		data.bDeveloperMode = true;
 		Run("key Backspace");
 		Assert.Equal(Const.Language.English, data.getLanguage());
 		Assert.Contains("New Game", Run("tree MainScene/btnPlay"));
