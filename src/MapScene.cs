@@ -709,7 +709,9 @@ public class MapScene : MyScene
 			if (!bKilled) {
 				int landIdx = GameManager.getLandIndexByBossType (bossType);
 				bool bUnlocked = GameData.instance.isUnlockedLandIndex (landIdx);
-				if (bUnlocked) {
+				List<LandSprite> bossLss = getLandSpritesByIndex (landIdx);
+				bool bShown = bossLss.Count > 0 && bossLss [0].GetComponentInChildren<MonsterSprite> () != null;
+				if (bUnlocked && !bShown) {
 					showBossByLandIndex (landIdx);
 				}
 			}

@@ -75,8 +75,9 @@ public class MapAdventureTests : GameTest
 		data.addUnlockedLandIndex(4);
 		data.lastGenerateQuestTime = data.lastGenerateQuestTime.AddHours(-9);
 		Run("call GameScene doMap\nwait 2");
-		// land 4's boss stands on it; two quests wait on the two unlocked lands
-		Assert.Contains("Swordman [MonsterSprite", Run("tree \"MapScene/map/land 4\""));
+		// land 4's boss stands on it, once; two quests wait on the two unlocked lands
+		string land4 = Run("tree \"MapScene/map/land 4\"");
+		Assert.Single(land4.Split('\n'), l => l.Contains("Swordman [MonsterSprite"));
 		Assert.Equal(2, data.getQuests().Count);
 		Transform marker = Commands.Find("MapScene/objectLayer").transform.GetChild(0);
 		Quest quest = marker.GetComponent<QuestObject>().dataobj;

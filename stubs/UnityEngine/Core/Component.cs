@@ -15,6 +15,20 @@ namespace UnityEngine
 		public Transform transform => owner.transform;
 		public override string name { get => owner.name; set => owner.name = value; }
 		public T GetComponent<T>() => owner.GetComponent<T>();
+
+		// Own components first, then active children depth-first; a placeholder invents nothing here.
+		public T GetComponentInChildren<T>()
+		{
+			T[] own = owner.GetComponents<T>();
+			if (own.Length > 0) return own[0];
+			foreach (Transform child in transform.children)
+			{
+				if (!child.gameObject.activeSelf) continue;
+				T found = child.GetComponentInChildren<T>();
+				if (found != null) return found;
+			}
+			return default;
+		}
 	}
 
 	public class Behaviour : Component
