@@ -147,7 +147,7 @@ public class MazeGenerator {
 
 			this.dirtMap.Clear();
 			this.wallMap.Clear();
-			this.fogMap.Clear();
+			clearFog();
 			this.dirtList.Clear();
 
 
@@ -290,7 +290,7 @@ public class MazeGenerator {
 
 			this.dirtMap.Clear();
 			this.wallMap.Clear();
-			this.fogMap.Clear();
+			clearFog();
 			this.dirtList.Clear();
 
 
