@@ -1832,7 +1832,7 @@ public class Monster : MyJsonObject
 
 	public void removeArmor(Armor.Type type)
 	{
-		this.setArmor(type, null);
+		this.armors.Remove(type);
 	}
 
 	public void clearArmors()
@@ -2879,8 +2879,8 @@ public class Monster : MyJsonObject
 
 	public int getEquipmentsCount()
 	{
-		// Counts filled armour slots plus the weapon. Slots set to null through removeArmor still
-		// count here.
+		// Counts filled armour slots plus the weapon. Slots emptied through removeArmor are not
+		// counted here.
 		int result = this.armors.Count();
 		if (this.weapon != null) {
 			result++;
