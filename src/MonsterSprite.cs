@@ -4920,7 +4920,7 @@ public class MonsterSprite : MyObject
 				MonsterSprite tmpMon = attacker;
 				// Damage from summons is booked under the summoner, and only real monsters enter
 				// hurtDic. Humans and players never get a share.
-				if (attacker.bSummoned && attacker.summoner != null)
+				if (attacker != null && attacker.bSummoned && attacker.summoner != null)
                 {
 					tmpMon = attacker.summoner;
 				}
