@@ -288,6 +288,7 @@ public class MyDialog : MonoBehaviour
 			{
 				willShowCB( this );
 			}
+			transform.localScale = new Vector3( fullScale.x, transform.localScale.y, transform.localScale.z );
 			tween = transform.DOScaleY( fullScale.y, ANIM_DURATION_SLIDE ).OnComplete( didShow );
 		}
 	}
