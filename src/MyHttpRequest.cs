@@ -59,11 +59,12 @@ public class MyHttpRequest : Singleton<MyHttpRequest>
 		if( elapsedTime > TIMEOUT && bConnecting )
 		{
 			Utils.logWarning( "connection timeout! url: "+ url );
-			if( onErrorCB != null )
-			{
-				onErrorCB("timeout!");
-			}
+			OnErrorDelegate errorCB = onErrorCB;
 			reset();
+			if( errorCB != null )
+			{
+				errorCB("timeout!");
+			}
 		}
 	}
 
@@ -88,24 +89,26 @@ public class MyHttpRequest : Singleton<MyHttpRequest>
 		WWW www = new WWW(url);
 		yield return www; // wait for downloading
 
+		OnErrorDelegate errorCB = onErrorCB;
+		OnResponseDelegate responseCB = onResponseCB;
+		// Clears both callbacks and the coroutine slot before they run, so a send from a callback is accepted.
+		reset();
+
 		if( www.error != null )
 		{
 			Utils.logWarning( "there is an error: "+ www.error );
-			if( onErrorCB != null )
+			if( errorCB != null )
 			{
-				onErrorCB( www.error );
+				errorCB( www.error );
 			}
 		}
 		else
 		{
 			Utils.log("http response: "+ www.text);
-			if( onResponseCB != null )
+			if( responseCB != null )
 			{
-				onResponseCB( www.text );
+				responseCB( www.text );
 			}
 		}
-
-		// Clears both callbacks and the coroutine slot, so the next send is accepted.
-		reset();
 	}
 }
