@@ -53,7 +53,7 @@ public abstract class MyJsonObject
 				{
 					objData = new JsonData( (int)Convert.ToInt32(jsonobj) );
 				}
-				else if( typeof(T).IsSubclassOf( typeof(MyJsonObject) ) )
+				else if( typeof(MyJsonObject).IsAssignableFrom( typeof(T) ) )
 				{
 					var obj = jsonobj as MyJsonObject;
 					if( obj != null )
@@ -353,12 +353,16 @@ public abstract class MyJsonObject
 			{
 				JsonData value = obj [key];
 
-				// Only enum and int keys are converted. For any other key type, and for unparsable
+				// Only enum, int and string keys are converted. For any other key type, and for unparsable
 				// int keys, k stays default, so later entries collide with it.
 				K k = default(K);
 				if( typeof(K).IsEnum )
 				{
 					k = Utils.getEnumFromIntString<K>( key );
+				}
+				else if( typeof(K) == typeof(string) )
+				{
+					k = (K)(object)key;
 				}
 				else if( typeof(K) == typeof(int) )
 				{
