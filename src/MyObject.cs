@@ -225,7 +225,7 @@ public class MyObject : MonoBehaviour {
         if (this != null && transform != null) {
             pos = transform.position; // Transform的座標是以中心為原點
             float spriteH = Utils.getSpriteActualSize(this).y;
-            float h = Utils.getSpriteActualSize(this).y;
+            float h = getSize().y;
             pos.y += -spriteH/2 + h/2;
         }
         return pos;
