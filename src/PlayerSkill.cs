@@ -54,10 +54,10 @@ public class PlayerSkill
 	}
 
 	/// <summary>
-	/// Must equal the number of named Type values (8 + 19 + 6 = 33); the numbering jumps by
+	/// Must equal the number of named Type values (8 + 20 + 7 = 35); the numbering jumps by
 	/// hundreds, so casting an index to Type does not work here.
 	/// </summary>
-	public const int TOTAL_TYPE = 33;
+	public const int TOTAL_TYPE = 35;
 	public const int MAX_LEVEL = 10;
 	/// <summary>
 	/// Each tier of ancestors in the skill tree adds this many player levels to the unlock
