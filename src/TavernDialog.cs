@@ -28,6 +28,8 @@ public class TavernDialog : MyDialog
 
     private IEnumerator blinkRoutine;
 
+    private List<Coroutine> createRoutines = new List<Coroutine>();
+
     private float elapsedTime;
 
     private int selectedIdx = -1;
@@ -116,6 +118,16 @@ public class TavernDialog : MyDialog
     {
         // Old blocks are removed and the blink coroutine stopped before rebuilding. Otherwise the
         // old blinker keeps running on a destroyed block.
+        foreach (Coroutine routine in createRoutines)
+        {
+            if (routine != null)
+            {
+                StopCoroutine(routine);
+            }
+        }
+        createRoutines.Clear();
+        bUpdatingBlocks = false;
+
         Utils.removeAllChildren(displayPanel);
 
         if (blinkRoutine != null)
@@ -146,7 +158,7 @@ public class TavernDialog : MyDialog
 
     public void createMonsterBlock(Monster m, float delay, int index, bool bProcessEffect = false)
     {
-        StartCoroutine(_createMonsterBlock(m, delay, index, bProcessEffect));
+        createRoutines.Add(StartCoroutine(_createMonsterBlock(m, delay, index, bProcessEffect)));
     }
 
     private IEnumerator _createMonsterBlock(Monster m, float delay, int index, bool bProcessEffect = false)

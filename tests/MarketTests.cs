@@ -99,6 +99,13 @@ public class MarketTests : GameTest
 		Assert.Equal(0, data.getGem());
 		Assert.Equal(3, data.getTavernMonsters().Count);
 		Assert.DoesNotContain(m, data.getTavernMonsters());
+
+		// a refresh while the blocks still appear one by one shows only the new three
+		data.increaseGem(2);
+		Run("call MarketScene/tavernDlg doRefresh\nwait 0.5\ncall MarketScene/confirmDlg doOkay\nwait 0.35\n"
+			+ "call MarketScene/tavernDlg doRefresh\nwait 0.35\n" + Confirm + "wait 1");
+		Assert.Equal(0, data.getGem());
+		Assert.Equal(3, Commands.Find("MarketScene/tavernDlg/displayPanel").transform.childCount);
 	}
 
 	[Fact]
