@@ -268,6 +268,8 @@ public class TheEndScene : MyScene {
 		//turn
 		if (elapsedTime>30 && elapsedTime<60) {
 			bTurning = true;
+		} else {
+			bTurning = false;
 		}
 
 		//jump 異步跳
@@ -540,7 +542,7 @@ public class TheEndScene : MyScene {
 		Vector3 vec = gobj.transform.position;
 		// Mirrors initMonstersPosition so each monster leaves to the slot it entered from and then
 		// faces back toward the screen.
-		float scaleX = (index%2==0) ? -1 : 1;
+		float scaleX = (monsters2.Contains(gobj) || monsters4.Contains(gobj)) ? 1 : -1;
 		float differX = -(100+index*150);
 		if (scaleX>0) {
 			Vector2 screenSize = Utils.getScreenSize();
@@ -569,9 +571,10 @@ public class TheEndScene : MyScene {
 		// captures its own i per iteration.
 		for (int i = 0; i<5; i++) {
 			float dur = 0.25f*i;
+			int step = i;
 			Utils.delayProcess(dur, delegate() {
 
-				float posX2 = posX+distance*i;
+				float posX2 = posX+distance*step;
 				Vector2 pos = new Vector2(posX2, posY);
 				gobj.transform.DOJump(pos, power, count, duration).SetEase(Ease.Linear);
 
