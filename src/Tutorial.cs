@@ -245,7 +245,7 @@ public class Tutorial : MonoBehaviour {
 			string weaponRackName = Equipment.getNameByTypeAndLevel(Equipment.Type.WeaponRack, 1);
 			string counterName = Equipment.getNameByTypeAndLevel(Equipment.Type.CheckoutCounter, 1);
 			string tripeLine1 = Utils.getString(tutorialKey, weaponRackName, counterName);
-			speak(tripeLine1);
+			speakMessage(tripeLine1, teacher);
 
 			Vector2 offset11 = new Vector2(150.0f, deltaY - 210);
 			GameObject targetBlock = gameScene.eqListDlg.getBlockAt(0);
@@ -1024,6 +1024,10 @@ public class Tutorial : MonoBehaviour {
 	}
 
 	private void speak(string msgKey, GameObject target) {
+		speakMessage(Utils.getString(msgKey), target);
+	}
+
+	private void speakMessage(string msg, GameObject target) {
 		// A call made while another line is still typing is dropped, not queued. The speaking flag
 		// clears only through didSpeak or the next-tutorial tap.
 		if (!speaking) {
@@ -1043,7 +1047,6 @@ public class Tutorial : MonoBehaviour {
 			Transform child3 = child2.transform.Find("Content");
 			TextTyper textTyper = child3.GetComponent<TextTyper>();
 
-			string msg = Utils.getString(msgKey);
 			// When typing completes, didSpeak clears the speaking flag so the next tap advances.
 			textTyper.onFinishCB = didSpeak;
 			textTyper.begin(msg);
