@@ -30,6 +30,7 @@ public class WeaponSprite : ItemSprite {
 	bool		bAnimFinished	= false;
 
 	Vector2	orgPos;
+	Vector2	outwardShift;
 	float		rotateAngle		= 0f;
 	Coroutine animCorutine		= null;
 
@@ -174,8 +175,13 @@ public class WeaponSprite : ItemSprite {
 		bAnimating = true;
 
 		// The pivot and shake positions are measured from this captured position, not from the
-		// current one.
-		orgPos = transform.position;
+		// current one. A restart after the outward half-step takes the rest position back from
+		// the outward shift, so it follows a master that moved meanwhile.
+		if ( bAnimFinished ) {
+			orgPos = (Vector2)transform.position - outwardShift;
+		} else {
+			orgPos = transform.position;
+		}
 		// Only one animation coroutine runs at a time.
 		if ( animCorutine != null ) {
 			StopCoroutine( animCorutine );
@@ -285,6 +291,7 @@ public class WeaponSprite : ItemSprite {
 				transform.RotateAround( waveAnchorPos,
 										new Vector3( 0f, 0f, 1f ),
 										waveAngle );
+				outwardShift = (Vector2)transform.position - orgPos;
 				bAnimFinished = true;
 				onAnimFinish();
 			}
@@ -311,6 +318,7 @@ public class WeaponSprite : ItemSprite {
 			
 			} else {
 				transform.position = shakePos;
+				outwardShift = shakePos - orgPos;
 				bAnimFinished = true;
 				onAnimFinish();
 			}
