@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-// Jobs 24-28: the decomposer, transformer and duplicator, pickups on the shop floor, reward videos.
+// The decomposer, transformer and duplicator, pickups on the shop floor, reward videos.
 public class MachineTests : GameTest
 {
 	// A machine set on the floor.

@@ -1,4 +1,4 @@
-// Jobs 35-40: the map, the land dialog, companions, setting off, the adventure (fights, loot) and the way home.
+// The map, the land dialog, companions, setting off, the adventure (fights, loot) and the way home.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 41-44 (jobs.md §1 H): the market's gem shop, material shop, pawnshop and tavern, its passers-by and the way back.
+// The market's gem shop, material shop, pawnshop and tavern, its passers-by and the way back.
 using System.Linq;
 using UnityEngine.Purchasing;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 29-34 in GameScene: achievements, the daily reward, customer orders, the skill tree, customers and the
+// In GameScene: achievements, the daily reward, customer orders, the skill tree, customers and the
 // handbook, shop information.
 using System;
 using System.Collections.Generic;

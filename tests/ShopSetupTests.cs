@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 10-15: shop equipment, arranging the floor, item makers, crafting, stock and the depository.
+// Shop equipment, arranging the floor, item makers, crafting, stock and the depository.
 public class ShopSetupTests : GameTest
 {
 	const string EqBlock = "call GameScene/eqListDlg/displayPanel/Block doSelectBlock\nwait 1\n";
