@@ -290,7 +290,7 @@ public class EnchantItemDialog : MyDialog
         {
             // 현재 아이템의 속성 갯수
             int attrCount = item.attrList.Count;
-            if (attrCount >= 10)
+            if (attrCount >= Item.MAX_ATTRS)
             {
                 scene.alert("S_ALERT_ITEM_CANNOT_BE_UPGRADED");
                 SoundManager.play("error");

@@ -434,7 +434,7 @@ public class ItemInfoDialog : MyDialog {
 							int num = item.attrList.Count;
 							// Ten attributes is the enchant limit, and the same number is checked
 							// again in doEnchant before any cost is shown.
-							if (num >= 10) {
+							if (num >= Item.MAX_ATTRS) {
 								bDisable = true;
 							}
 						}

@@ -3788,7 +3788,7 @@ public class MonsterSprite : MyObject
         if (dataobj.weapon != null)
         {
             //  max level of this item is 10, and condition is fulfilled
-            if (dataobj.weapon.level < 10)
+            if (dataobj.weapon.level < Weapon.MAX_LEVEL)
             {
                 // Upgrading gear of level N needs creature level N * 10, so a level 3 sword needs
                 // level 30. Items at level 10 are maxed out.
@@ -3809,7 +3809,7 @@ public class MonsterSprite : MyObject
             if (arm != null)
             {
                 //  max level of this item is 10, and condition is fulfilled
-                if (arm.level < 10)
+                if (arm.level < Armor.MAX_LEVEL)
                 {
                     int requiredLevel = arm.level * 10;
                     if (dataobj.level >= requiredLevel)

@@ -197,7 +197,7 @@ public class SkillTreeDialog : MyDialog
             {
                 int level = getSkillLevel(sb.skillType);
                 // 10 is the level cap, matching the check in increaseSkillLevel.
-                if (level < 10)
+                if (level < PlayerSkill.MAX_LEVEL)
                 {
                     PlayerSkill.Type parentType = PlayerSkill.getParentSkill(sb.skillType);
                     bool bValidParent = false;
@@ -455,7 +455,7 @@ public class SkillTreeDialog : MyDialog
                 int level = dataDic[skillType];
                 // Skills already at 10 stay unchanged and return false. A missing key counts as
                 // level 0 and becomes 1.
-                if (level < 10)
+                if (level < PlayerSkill.MAX_LEVEL)
                 {
                     dataDic[skillType] += 1;
                     bSuccess = true;
