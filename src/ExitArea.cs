@@ -18,13 +18,13 @@ public class ExitArea : TriggerableObject {
 		SoundManager.play("popup_dialog");
 
 		// check if there's still enemy alive
-		var met = "S_CONFIRM_LEAVE_TERRITORY";
+		var msgKey = "S_CONFIRM_LEAVE_TERRITORY";
 		if(!adventureScene.isAllEnemiesDead())
 		{
-			met = "S_CONFIRM_LEAVE_TERRITORY_NOT_CLEARED";
+			msgKey = "S_CONFIRM_LEAVE_TERRITORY_NOT_CLEARED";
 		}
 		adventureScene.pause();
-		adventureScene.confirm(met, new MyConfirmDialog.OnOkayDelegate(confirmedOk), new MyConfirmDialog.OnCancelDelegate(confirmedCancel));
+		adventureScene.confirm(msgKey, new MyConfirmDialog.OnOkayDelegate(confirmedOk), new MyConfirmDialog.OnCancelDelegate(confirmedCancel));
 	}
 
 	private void confirmedOk()
